@@ -2,7 +2,6 @@ using BestiaireAddin;
 using MahApps.Metro.Controls;
 using MarkdownMonster;
 using MarkdownMonster.AddIns;
-using MarkdownMonster.Windows;
 using System;
 using System.Linq;
 using System.Windows;

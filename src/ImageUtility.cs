@@ -70,14 +70,14 @@ namespace BestiaireAddin
             {
                 if (image.Width > MAX_PORTRAIT_IMAGE_WIDTH)
                 {
-                    image.Resize(MAX_PORTRAIT_IMAGE_WIDTH, getHeight(image));
+                    image.Resize((uint)MAX_PORTRAIT_IMAGE_WIDTH, (uint)getHeight(image));
                 }
             }
             else
             {
                 if (image.Width > MAX_LANDSCAPE_IMAGE_WIDTH)
                 {
-                    image.Resize(MAX_LANDSCAPE_IMAGE_WIDTH, getHeight(image));
+                    image.Resize((uint)MAX_LANDSCAPE_IMAGE_WIDTH, (uint)getHeight(image));
                 }
             }
 
@@ -85,10 +85,10 @@ namespace BestiaireAddin
 
         private static int getHeight(MagickImage image)
         {
-            int ratio = image.Height / image.Width;
+            int ratio = (int)(image.Height / image.Width);
             if (isPortrait(image))
             {
-                ratio = image.Width / image.Height;
+                ratio = (int)(image.Width / image.Height);
                 return ratio * MAX_PORTRAIT_IMAGE_WIDTH;
             }
             else
