@@ -50,5 +50,51 @@ namespace BestiaireAddin.Tests
             Assert.Equal(new List<string> { "chat", "chien" }, read.SplittedTags);
             Assert.Equal(new List<int> { 3, 7 }, read.SuggestedArticlesIds);
         }
+
+        [Fact]
+        public void MarkdownWithoutFrontMatterIsNotAnArticle()
+        {
+            Assert.False(ArticleService.IsBestiaireArticle("# Chat\r\n\r\narticle_id: 3, title: date: tags: custom-categories: suggested: "));
+        }
+
+        [Fact]
+        public void UpdatedTitleMovesTheFileAndKeepsTheBody()
+        {
+            ArticleMetadata article = NewArticle("Chat");
+            article.Id = 8;
+            string oldPath = ArticleService.CreateArticle(article, BasePath);
+            File.AppendAllText(oldPath, "\r\nPremier paragraphe\r\n---\r\nSuite");
+
+            article.Title = "Chien";
+            string newPath = ArticleService.UpdateArticle(article, BasePath, oldPath);
+
+            Assert.Equal(BasePath + "\\_posts\\2019-03-07-chien.md", newPath);
+            Assert.False(File.Exists(oldPath));
+            string markdown = File.ReadAllText(newPath);
+            Assert.Equal("Chien", ArticleService.BuildArticleMetadata(markdown, BasePath).Title);
+            Assert.EndsWith("---\r\nPremier paragraphe\r\n---\r\nSuite", markdown);
+            Assert.DoesNotContain("'Chat'", markdown);
+        }
+
+        [Fact]
+        public void FindAllReadsEveryPost()
+        {
+            WritePost(3, "Trois", "");
+            WritePost(7, "Sept &amp; huit", "3,4");
+
+            List<ArticleMetadata> articles = ArticleService.FindAll(BasePath);
+            articles.Sort((a, b) => a.Id.CompareTo(b.Id));
+
+            Assert.Equal(new[] { 3, 7 }, articles.ConvertAll(a => a.Id));
+            Assert.Equal(new[] { "Trois", "Sept & huit" }, articles.ConvertAll(a => a.Title));
+            Assert.Empty(articles[0].SuggestedArticlesIds);
+            Assert.Equal(new List<int> { 3, 4 }, articles[1].SuggestedArticlesIds);
+        }
+
+        [Fact]
+        public void TitleSlugDropsReservedCharactersAndFoldsAccents()
+        {
+            Assert.Equal("lile-du-chateau-ete-ca-u", ArticleService.NormalizeTitle(" L'île <du> Château -- été çà ù "));
+        }
     }
 }
