@@ -172,12 +172,12 @@ namespace BestiaireAddin
         {
             Dictionary<string, string> regexExpr = new Dictionary<string, string>()
             {
-                {"&amp;","&" },
                 { "&prime;","'"},
                 { "&Prime;","\""},
                 { "&#58;",":"},
                 { "&lt;","<"},
-                { "&gt;",">"}
+                { "&gt;",">"},
+                {"&amp;","&" }
             };
             foreach (string expr in regexExpr.Keys)
             {
@@ -208,9 +208,9 @@ namespace BestiaireAddin
 
         public static int NextId(string basePath)
         {
-            // Ids 3 and 7 give 8, and gaps are never reused. Max throws InvalidOperationException
-            // when _posts has no files.
-            return ArticleService.FindAll(basePath).Select(p => p.Id).Max() + 1;
+            // Ids 3 and 7 give 8, and gaps are never reused. With no file in _posts, the first id
+            // is 1.
+            return ArticleService.FindAll(basePath).Select(p => p.Id).DefaultIfEmpty().Max() + 1;
         }
     }
 }

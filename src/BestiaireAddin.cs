@@ -5,10 +5,12 @@ using MarkdownMonster.AddIns;
 using Serilog;
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Management;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -116,7 +118,7 @@ namespace BestiaireAddin
                     window.Show();
 
                     // This callback runs on the output-reading thread when Jekyll reports "Server
-                    // running". If a preview process already exists, it runs immediately instead.
+                    // running". If the preview server is already up, it runs immediately instead.
                     LaunchPreview(() =>
                     {
                         window.ShowLoaded();
@@ -218,7 +220,7 @@ namespace BestiaireAddin
                 {
                     // Waits at most 180000 ms (3 minutes). After that, shutdown continues without
                     // killing the script.
-                    _deployProcess.WaitForExit(180000);
+                    _deployProcess?.WaitForExit(180000);
                 }
                 else
                 {
@@ -251,9 +253,11 @@ namespace BestiaireAddin
             // Builds with the no-optimization config and writes the generated site to _site inside
             // the checkout.
             string jekyllParam = $"serve -s \"{BestiairePath}\" -d \"{BestiairePath}\\_site\" --config \"{BestiairePath}\\_config_no_optimization.yml\"";
-            // A second launch reuses the running server instead of starting another one.
-            if (_previewProcess == null)
+            // A second launch reuses the running server instead of starting another one. A server
+            // that has exited by itself is started again.
+            if (_previewProcess == null || _previewProcess.HasExited)
             {
+                _previewProcess?.Dispose();
                 _previewProcess = new Process()
                 {
                     StartInfo = new ProcessStartInfo
@@ -318,6 +322,7 @@ namespace BestiaireAddin
                 // jekyll.bat starts child processes, so the whole tree is killed; killing only the
                 // started process would leave those children running.
                 KillProcessAndChildren(_previewProcess.Id);
+                _previewProcess.Dispose();
                 _previewProcess = null;
                 _canStartBrowserForPreview = true;
                 _previewLogger.Information("Preview Stopped");
@@ -338,24 +343,28 @@ namespace BestiaireAddin
 
         /// <summary>
         /// Walks the tree depth first through WMI (children looked up by ParentProcessID) and kills
-        /// children before their parent. A process that has already exited makes GetProcessById
-        /// throw ArgumentException, which is logged and ignored.
+        /// children before their parent. A process that has already exited, or exits or is
+        /// terminating when it is killed, is logged and ignored.
         /// </summary>
         private void KillProcessAndChildren(int pid)
         {
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher
-                    ("Select * From Win32_Process Where ParentProcessID=" + pid);
-            ManagementObjectCollection moc = searcher.Get();
-            foreach (ManagementObject mo in moc)
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher
+                    ("Select * From Win32_Process Where ParentProcessID=" + pid))
+            using (ManagementObjectCollection moc = searcher.Get())
             {
-                KillProcessAndChildren(Convert.ToInt32(mo["ProcessID"]));
+                foreach (ManagementObject mo in moc)
+                {
+                    KillProcessAndChildren(Convert.ToInt32(mo["ProcessID"]));
+                }
             }
             try
             {
-                Process proc = Process.GetProcessById(pid);
-                proc.Kill();
+                using (Process proc = Process.GetProcessById(pid))
+                {
+                    proc.Kill();
+                }
             }
-            catch (ArgumentException)
+            catch (Exception e) when (e is ArgumentException || e is InvalidOperationException || e is Win32Exception)
             {
                 _previewLogger.Error($"Preview process or one of its children already closed, pid: {pid}");
                 // Process already exited.
@@ -408,14 +417,22 @@ namespace BestiaireAddin
                 _deployProcess.BeginErrorReadLine();
                 _deployLogger.Information("Deployment started");
                 // Waits on a pool thread so the UI stays responsive. The field is cleared after
-                // exit or after 180000 ms, whichever comes first, and that allows Deploy to run
-                // again.
+                // exit or after 180000 ms, whichever comes first, unless it already holds a later
+                // deployment, and that allows Deploy to run again.
+                Process deployProcess = _deployProcess;
                 Task.Factory.StartNew(() =>
                 {
                     try
                     {
-                        _deployProcess.WaitForExit(180000);
-                        _deployProcess = null;
+                        bool exited = deployProcess.WaitForExit(180000);
+                        Interlocked.CompareExchange(ref _deployProcess, null, deployProcess);
+                        if (exited)
+                        {
+                            // The wait without a timeout returns once the redirected output has
+                            // been read too, so no last STEP line is lost when the handles go.
+                            deployProcess.WaitForExit();
+                            deployProcess.Dispose();
+                        }
                         _deployLogger.Information("Deployment finished");
                     }
                     catch(Exception e)
@@ -562,9 +579,11 @@ namespace BestiaireAddin
         {
             if (File.Exists(soundPath))
             {
-                // File.Copy does not overwrite, so it throws when a file of the same name is
-                // already in assets.
-                File.Copy(soundPath, $"{BestiairePath}\\assets\\{Path.GetFileName(soundPath)}");
+                // A file of the same name already in assets is reused.
+                if (!File.Exists($"{BestiairePath}\\assets\\{Path.GetFileName(soundPath)}"))
+                {
+                    File.Copy(soundPath, $"{BestiairePath}\\assets\\{Path.GetFileName(soundPath)}");
+                }
                 string html = $"<div class=\"element-caption\">" +
                         $"\r\n<audio controls class=\"audio-player\">\r\n" +
                         $"<source src=\"{{{{ site.url }}}}/assets/{Path.GetFileName(soundPath)}\" type=\"audio/mpeg\">" +

@@ -38,11 +38,14 @@ namespace BestiaireAddin
         public static string Optimize(string imagePath, string outputDirPath)
         {
             string newFilePath = $"{outputDirPath}\\{Path.GetFileName(imagePath)}";
-            // GIFs are copied unchanged, with no resize or recompression. File.Copy throws if a
-            // file of that name is already in assets.
+            // GIFs are copied unchanged, with no resize or recompression. A GIF of that name already
+            // in assets is reused.
             if (isGif(newFilePath))
             {
-                File.Copy(imagePath, newFilePath);
+                if (!File.Exists(newFilePath))
+                {
+                    File.Copy(imagePath, newFilePath);
+                }
             }
             else
             {

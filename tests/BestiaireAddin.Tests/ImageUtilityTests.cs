@@ -46,6 +46,15 @@ namespace BestiaireAddin.Tests
         }
 
         [Fact]
+        public void GifAlreadyInAssetsIsReused()
+        {
+            string source = WriteImage("anime.gif", 1000, 600);
+            ImageUtility.Optimize(source, AssetsPath);
+
+            Assert.Equal(AssetsPath + "\\anime.gif", ImageUtility.Optimize(source, AssetsPath));
+        }
+
+        [Fact]
         public async Task MissingImageIsNotPortrait()
         {
             Assert.False(await ImageUtility.IsPortrait(Path.Combine(Root, "absente.png")));
