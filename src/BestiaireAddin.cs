@@ -580,9 +580,10 @@ namespace BestiaireAddin
             if (File.Exists(soundPath))
             {
                 // A file of the same name already in assets is reused.
-                if (!File.Exists($"{BestiairePath}\\assets\\{Path.GetFileName(soundPath)}"))
+                string assetPath = $"{BestiairePath}\\assets\\{Path.GetFileName(soundPath)}";
+                if (!File.Exists(assetPath))
                 {
-                    File.Copy(soundPath, $"{BestiairePath}\\assets\\{Path.GetFileName(soundPath)}");
+                    File.Copy(soundPath, assetPath);
                 }
                 string html = $"<div class=\"element-caption\">" +
                         $"\r\n<audio controls class=\"audio-player\">\r\n" +
