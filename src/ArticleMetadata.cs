@@ -17,7 +17,7 @@ namespace BestiaireAddin
         /// Tags holds one comma-separated string, and each entry is trimmed, so "chat, chien" gives
         /// ["chat", "chien"].
         /// </summary>
-        public System.Collections.Generic.List<String> SplittedTags
+        public List<String> SplittedTags
         {
             get
             {

@@ -63,7 +63,7 @@ namespace BestiaireAddin
             // with front matter fails here.
             using (TextReader input = new StringReader(splittedContent[1]))
             {
-                var deserializer = new YamlDotNet.Serialization.Deserializer();
+                var deserializer = new Deserializer();
                 var parser = new Parser(input);
                 parser.Expect<StreamStart>();
                 ymlFrontMatter = deserializer.Deserialize<Dictionary<string, object>>(parser);
@@ -75,7 +75,7 @@ namespace BestiaireAddin
             int[] articleDate = (ymlFrontMatter["date"] as string).Split(new char[] { '-' }).Select(d => int.Parse(d)).ToArray();
             // Rejoining with ", " matches the split-and-trim done by SplittedTags.
             String articleTags = String.Join(", ", (ymlFrontMatter["tags"] as List<object>).Cast<String>().Select(t => convertToNormalChars(t)));
-            System.Collections.Generic.List<int> suggestedArticlesId = (ymlFrontMatter["suggested"] as List<object>).Cast<string>().Select(aId => int.Parse(aId)).ToList();
+            List<int> suggestedArticlesId = (ymlFrontMatter["suggested"] as List<object>).Cast<string>().Select(aId => int.Parse(aId)).ToList();
 
             ArticleMetadata article = new ArticleMetadata() {
                 Id = articleId,

@@ -33,7 +33,7 @@ namespace BestiaireAddin
         /// Root of the site checkout. The assets folder, Jekyll config, deploy script and _site
         /// output are all resolved under it.
         /// </summary>
-        public string BestiairePath { get; set; } = $"{System.Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)}\\bestiaire_reborn";
+        public string BestiairePath { get; set; } = $"{Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)}\\bestiaire_reborn";
         public string BestiairePreviewUrl { get; set; } = $"http://localhost:4000";
         private List<MetroWindow> _openedWindows = new List<MetroWindow>();
         private Process _previewProcess = null;
@@ -45,12 +45,12 @@ namespace BestiaireAddin
         private StringBuilder _errorBuffer = new StringBuilder();
         private ILogger _previewLogger = new LoggerConfiguration()
            .MinimumLevel.Debug()
-           .WriteTo.File($"{System.Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)}\\_BestiairePreviewLog.txt",
+           .WriteTo.File($"{Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)}\\_BestiairePreviewLog.txt",
                outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level}] {Message}{NewLine}{Exception}")
            .CreateLogger();
 
         private ILogger _deployLogger = new LoggerConfiguration()
-           .WriteTo.File($"{System.Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)}\\_BestiaireDeployLog.txt",
+           .WriteTo.File($"{Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)}\\_BestiaireDeployLog.txt",
                outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level}] {Message}{NewLine}{Exception}")
            .CreateLogger();
 
