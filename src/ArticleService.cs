@@ -163,7 +163,7 @@ namespace BestiaireAddin
             {
                 // & must be converted before the others, or the & of entities just inserted would
                 // be escaped again.
-                content = Regex.Replace(content, String.Format("{0}", expr), regexExpr[expr]);
+                content = Regex.Replace(content, expr.ToString(), regexExpr[expr]);
             }
             return content;
         }

@@ -34,7 +34,7 @@ namespace BestiaireAddin
         /// output are all resolved under it.
         /// </summary>
         public string BestiairePath { get; set; } = $"{Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)}\\bestiaire_reborn";
-        public string BestiairePreviewUrl { get; set; } = $"http://localhost:4000";
+        public string BestiairePreviewUrl { get; set; } = "http://localhost:4000";
         private List<MetroWindow> _openedWindows = new List<MetroWindow>();
         private Process _previewProcess = null;
         private Process _deployProcess = null;
@@ -278,7 +278,7 @@ namespace BestiaireAddin
                 {
                     if (!string.IsNullOrEmpty(outLine.Data))
                     {
-                        _previewLogger.Debug($"{outLine.Data}");
+                        _previewLogger.Debug(outLine.Data);
                         // This text is the only readiness signal. notifyLaunched runs once for
                         // every output line that contains it.
                         if (outLine.Data.Contains("Server running"))
@@ -297,7 +297,7 @@ namespace BestiaireAddin
                         // logged together, then the buffer is cleared for the next report.
                         if (outLine.Data.Contains("Error: Run jekyll build --trace for more information."))
                         {
-                            MessageBox.Show($"{_errorBuffer.ToString()}", "Erreur au niveau du document");
+                            MessageBox.Show(_errorBuffer.ToString(), "Erreur au niveau du document");
                             _previewLogger.Error(_errorBuffer.ToString());
                             _errorBuffer.Clear();
                         }
@@ -333,7 +333,7 @@ namespace BestiaireAddin
         {
             // force skips the once-only flag, which is how a double-click on the preview window
             // reopens the browser.
-            if (_canStartBrowserForPreview || force == true)
+            if (_canStartBrowserForPreview || force)
             {
                 _canStartBrowserForPreview = false;
                 Process.Start(BestiairePreviewUrl);
@@ -409,7 +409,7 @@ namespace BestiaireAddin
                 {
                     if (!string.IsNullOrEmpty(outLine.Data))
                     {
-                        _deployLogger.Error($"{outLine.Data}");
+                        _deployLogger.Error(outLine.Data);
                     }
                 };
                 _deployProcess.Start();
