@@ -113,16 +113,14 @@ namespace BestiaireAddin
         private static string getYmlFrontMatter(ArticleMetadata article)
         {
             // Lines end with \r\n. The title is single-quoted after entity conversion.
-            string ymlFrontMatter = String.Format("---\r\narticle_id: {0}\r\nlayout: post\r\ntitle: '{1}'\r\ndate: {2}\r\ncategories: article\r\ntags:\r\n{3}\r\ncustom-categories: '{4}'\r\n{5}\r\n---", article.Id, convertHtmlEntity(article.Title), article.Date.ToString("yyyy-MM-dd"),
+            return String.Format("---\r\narticle_id: {0}\r\nlayout: post\r\ntitle: '{1}'\r\ndate: {2}\r\ncategories: article\r\ntags:\r\n{3}\r\ncustom-categories: '{4}'\r\n{5}\r\n---", article.Id, convertHtmlEntity(article.Title), article.Date.ToString("yyyy-MM-dd"),
             ArticleService.renderTags(article.SplittedTags), article.Category.Id,
             ArticleService.getSuggestedArticlesYML(article));
-            return ymlFrontMatter;
         }
 
         private static string getSuggestedArticlesYML(ArticleMetadata article)
         {
-            string result = String.Format("suggested: [{0}]",string.Join<int>(",",article.SuggestedArticlesIds));
-            return result;
+            return String.Format("suggested: [{0}]",string.Join<int>(",",article.SuggestedArticlesIds));
         }
 
         public static string getArticlePath(ArticleMetadata article, string basePath)
