@@ -35,12 +35,12 @@ namespace BestiaireAddin
             this.Title = "Modifier l'article courant";
             this.SuggestedListBox.ItemsSource = this._bestiaireAddin.GetAllArticles();
             // Pre-selects the articles whose Id is already in the model's suggestions.
-            foreach (Object cbi in this.SuggestedListBox.Items)
+            foreach (Object item in this.SuggestedListBox.Items)
             {
-                ArticleMetadata a = cbi as ArticleMetadata;
-                if (this._model.SuggestedArticlesIds.Contains(a.Id))
+                ArticleMetadata article = item as ArticleMetadata;
+                if (this._model.SuggestedArticlesIds.Contains(article.Id))
                 {
-                    this.SuggestedListBox.SelectedItems.Add(cbi);
+                    this.SuggestedListBox.SelectedItems.Add(item);
                 }
             }
         }
