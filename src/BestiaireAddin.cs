@@ -19,7 +19,8 @@ namespace BestiaireAddin
     /// <summary>
     /// Markdown Monster add-in that registers the bestiary menu items and owns two child processes:
     /// the local Jekyll preview server and the Ruby deploy script. Each runs at most once at a
-    /// time, and a non-null field means that process is treated as running.
+    /// time. A non-null deploy field means the script is treated as running; a preview process
+    /// that has exited by itself is started again on the next launch.
     /// </summary>
     public class BestiaireAddin : MarkdownMonsterAddin
     {
